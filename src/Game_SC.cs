@@ -198,10 +198,21 @@ public class Game_SC : Drakkar.State_Controller
 
 	public void GamecenterAuthenticate()
 	{
+		GameCenterMultiplayerBinding.matchFound += GCConnected;
+		GameCenterMultiplayerBinding.playerConnected += GCPlayerConnected;
+		GameCenterMultiplayerBinding.playerDisconnected += GCPlayerDisconnected;
+		GameCenterMultiplayerBinding.invitationReceived += OnInviteReceived;
+		Social.localUser.Authenticate(ProcessAuthentication);
 	}
 
 	private void ProcessAuthentication(bool success)
 	{
+		if (success)
+		{
+			PlayerName = Social.localUser.userName;
+			Social.Active.LoadAchievements(AchiLoaded);
+			GCSendScore();
+		}
 	}
 
 	void AchiLoaded( UnityEngine.SocialPlatforms.IAchievement[] achi )
@@ -263,6 +274,7 @@ public class Game_SC : Drakkar.State_Controller
 	
 	public void GCSendScore()
 	{
+		Social.Active.ReportScore((long)Player.Stats.MaxScore, GCLeaderboardID, ProcessReportScore);
 	}
 	
 	private void ProcessReportScore(bool success)
@@ -280,6 +292,7 @@ public class Game_SC : Drakkar.State_Controller
 	
 	public void ShowLeaderboard()
 	{
+		Social.Active.ShowLeaderboardUI();
 	}
 	
 	public void ShowAchievements()
@@ -291,6 +304,7 @@ public class Game_SC : Drakkar.State_Controller
 	
 	public void StartGCGame()
 	{
+		GameCenterMultiplayerBinding.showMatchmakerWithMinMaxPlayers(2, 2);
 	}
 
 	/// <summary>
@@ -596,7 +610,7 @@ public class Game_SC : Drakkar.State_Controller
 				if (round < r)
 				{
 					round = r;
-					State_Machine.Force_Change_State((byte)Game_SM.STATES.MATCHSTART);
+					State_Machine.Force_Change_State((byte)Game_SM.STATES.FIGHT);
 				}
 				break;
 			}
@@ -1215,7 +1229,7 @@ public class Game_SC : Drakkar.State_Controller
 									destinyWinner = -1;
 									round++;
 									MPSendMessage("MPRound", Drakkar.D_TextFiles.Int(round));
-									State_Machine.Force_Change_State((byte)Game_SM.STATES.MATCHSTART);
+									State_Machine.Force_Change_State((byte)Game_SM.STATES.FIGHT);
 								}
 								else
 								{
@@ -1252,7 +1266,7 @@ public class Game_SC : Drakkar.State_Controller
 			Player.Stats.FinalPunches++;
 			Achievements.CheckPunch();
 		}
-		Change_State((byte)Game_SM.STATES.MATCHEND);
+		Change_State((byte)Game_SM.STATES.PUNCHING);
 	}
 	
 	void LoseEvent()
@@ -1278,7 +1292,7 @@ public class Game_SC : Drakkar.State_Controller
 				s_EventButtons[i].SetEnableButton(false);
 		}
 		
-		Change_State((byte)Game_SM.STATES.MATCHEND);
+		Change_State((byte)Game_SM.STATES.PUNCHING);
 		Players[0].Customization.CustomSetting.s_Bonus.SetEnableButton(false);
 		if (Players[1].Customization.CustomSetting.s_Bonus != null)
 		Players[1].Customization.CustomSetting.s_Bonus.SetEnableButton(false);
@@ -1556,7 +1570,7 @@ public class Game_SC : Drakkar.State_Controller
 		else
 		{
 			BulletTime = 0f;
-			if (current_state == (byte)Game_SM.STATES.MATCHEND || current_state == (byte)Game_SM.STATES.GAMEOVER)
+			if (current_state == (byte)Game_SM.STATES.PUNCHING || current_state == (byte)Game_SM.STATES.KO)
 				{
 					BulletTimeCamera.enabled = false;
 					MainCamera.enabled = true;

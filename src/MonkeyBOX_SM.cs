@@ -537,7 +537,7 @@ void BlockHit_StateEnter(){
 		D_MainSpawner.spawn("P_Impact2",sc.AuraSpot);
 		if(sc.playerID == 0){
 			sc.Guardbreaks++;
-			if(Game_SC.GameType == GAMETYPE.PLAY && !Player.Multiplayer){
+			if(Game_SC.GameType == GAMETYPE.NORMAL && !Player.Multiplayer){
 				Player.Stats.GuardBreaks++;
 				Achievements.CheckGuardBreak();
 			}
@@ -563,7 +563,7 @@ void BlockHit_StateEnter(){
 		D_MainSpawner.spawn( "P_Block",sc.BlockSpot);
 		if(sc.playerID == 0){
 			sc.Parried++;
-			if(Game_SC.GameType == GAMETYPE.PLAY && !Player.Multiplayer){
+			if(Game_SC.GameType == GAMETYPE.NORMAL && !Player.Multiplayer){
 				Player.Stats.ParriedPunches++;
 			}
 		}
