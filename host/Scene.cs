@@ -127,7 +127,7 @@ static class Scene
 			+ ", Time, Red Energy, Blue Energy, Red Energy Start, Blue Energy Start, Red Energy End, Blue Energy End, Message, Pause*, Blue Bar,"
 			+ "GloveBar-, Glove-, GloveAura/2-, GloveBarGlow-,"
 			+ "Punch_1/2*, Block_1/2*, Combo1-, Roll_1*-, Bonus_1/8*-, BonusText_1-,"
-			+ "Punch_2/2*, Block_2/2*, Combo2-, Roll_2*-, Bonus_2/8*-, BonusText_2-");
+			+ "Punch_2/2*-, Block_2/2*-, Combo2-, Roll_2*-, Bonus_2/8*-, BonusText_2-");
 		main.IsMainGUI = true;
 		main.cam = Obj("GUI Camera").AddComponent<Camera>();
 		Rend(main.gameObject, "GUI");
@@ -152,7 +152,7 @@ static class Scene
 
 		// FIGHTERS, before the fight center so that they start first
 		var players = new Monkey_SC[2];
-		for (int i = 0; i < 2; i++) players[i] = Fighter("Monkey" + (i + 1));
+		for (int i = 0; i < 2; i++) players[i] = Fighter("Monkey" + (i + 1), Player.CustomPlayer[i]);
 
 		// FIGHT CENTER
 		GameObject center = Obj("Fight Center");
@@ -230,7 +230,7 @@ static class Scene
 		return props;
 	}
 
-	static Monkey_SC Fighter(string name)
+	static Monkey_SC Fighter(string name, CustomSetting setting)
 	{
 		GameObject go = Obj(name);
 		Animation a = go.AddComponent<Animation>();
@@ -259,7 +259,8 @@ static class Scene
 		go.AddComponent<AudioManager>();
 		go.AddComponent<AnimEvents>();
 		Monkey_SC sc = go.AddComponent<Monkey_SC>();
-		go.AddComponent<Monkey_SM>();
+		go.AddComponent<Monkey_SM>().LogChanges = true;
+		go.AddComponent<RootMotion>();
 		sc.Center = Obj("Center", go).transform;
 		sc.HitSpot = Obj("Hit Spot", go).transform;
 		sc.BlockSpot = Obj("Block Spot", go).transform;
@@ -272,6 +273,7 @@ static class Scene
 		look.Body = Rend(Obj("Body", go), "Body");
 		look.HeadProp = Obj("Head", go).transform;
 		look.FaceProp = Obj("Face", go).transform;
+		look.CustomSetting = setting;
 		sc.Customization = look;
 		MonkeySound s = go.AddComponent<MonkeySound>();
 		s.HitL = Sounds("Hit Low");

@@ -19,10 +19,14 @@ public class CustomizeMonkey : MonoBehaviour
 		gui = GetComponent<DrakkarGUI>();
 	}
 
+	void OnEnable()
+	{
+		Refresh();
+	}
+
 	void Update()
 	{
 		CustomSetting look = Player.CustomPlayer[CurrentPlayer];
-		Game_SC game = Game_SC.instance;
 
 		for (int i = 0; i < 6; i++)
 		{
@@ -36,6 +40,27 @@ public class CustomizeMonkey : MonoBehaviour
 		if (DrakkarInput.Button(gui.GetSprite("Face")))
 			look.Prop2 = Next(look.Prop2, Prop2Pool.Props2.Length);
 
+		Refresh();
+
+		if (DrakkarInput.Button(gui.GetSprite("OK")))
+			Choose(GAMETYPE.NORMAL);
+		if (DrakkarInput.Button(gui.GetSprite("Train Strength")))
+			Choose(GAMETYPE.TRAIN_STRENGHT);
+		if (DrakkarInput.Button(gui.GetSprite("Train Endurance")))
+			Choose(GAMETYPE.TRAIN_ENDURANCE);
+		if (DrakkarInput.Button(gui.GetSprite("Train Speed")))
+			Choose(GAMETYPE.TRAIN_SPEED);
+		if (DrakkarInput.Button(gui.GetSprite("Back")) || DrakkarInput.GetBack())
+		{
+			Game_SC.PlayClick();
+			Game_SC.instance.Get_Msg(CurrentPlayer > 0 ? "custoback" : "menu?", null);
+		}
+	}
+
+	/// <summary>Shows the look being dressed, and the buttons this player may use now.</summary>
+	void Refresh()
+	{
+		CustomSetting look = Player.CustomPlayer[CurrentPlayer];
 		for (int i = 0; i < 6; i++)
 			gui.GetSprite(((CustomColors)i).ToString()).SetText(look.Colors[i].ToString());
 		gui.GetSprite("Pattern").SetText(look.Pattern.ToString());
@@ -49,20 +74,6 @@ public class CustomizeMonkey : MonoBehaviour
 		gui.GetSprite("Train Endurance").SetEnableButton(training);
 		gui.GetSprite("Train Speed").SetEnableButton(training);
 		gui.GetSprite("OK").SetEnableButton(!(Player.Multiplayer && Player.IsServer && !Player.ClientReady));
-
-		if (DrakkarInput.Button(gui.GetSprite("OK")))
-			Choose(GAMETYPE.NORMAL);
-		if (DrakkarInput.Button(gui.GetSprite("Train Strength")))
-			Choose(GAMETYPE.TRAIN_STRENGHT);
-		if (DrakkarInput.Button(gui.GetSprite("Train Endurance")))
-			Choose(GAMETYPE.TRAIN_ENDURANCE);
-		if (DrakkarInput.Button(gui.GetSprite("Train Speed")))
-			Choose(GAMETYPE.TRAIN_SPEED);
-		if (DrakkarInput.Button(gui.GetSprite("Back")) || DrakkarInput.GetBack())
-		{
-			Game_SC.PlayClick();
-			game.Get_Msg(CurrentPlayer > 0 ? "custoback" : "menu?", null);
-		}
 	}
 
 	static int Next(int value, int count)

@@ -92,6 +92,8 @@ public static class GameCenterMultiplayerBinding
 		else if (search == null && match == null && port != 0)
 		{
 			Debug.Log("GameCenter: looking for a player");
+			// Looking for the other game counts as a connection too: frames keep to the clock.
+			Interlocked.Increment(ref Engine.RealTimeUsers);
 			search = new Timer(delegate { Engine.Post(Invite); }, null, 0, 500);
 		}
 	}
@@ -182,7 +184,11 @@ public static class GameCenterMultiplayerBinding
 
 	static void StopSearch()
 	{
-		if (search != null) search.Dispose();
+		if (search != null)
+		{
+			search.Dispose();
+			Interlocked.Decrement(ref Engine.RealTimeUsers);
+		}
 		search = null;
 		if (outgoing != null) outgoing.Close();
 		outgoing = null;
