@@ -242,7 +242,7 @@ static class Scene
 		Clip(a, "Punch_2", 0.6f, false, 0.12f, "att");
 		Clip(a, "Punch_3", 0.7f, false, 0.15f, "att");
 		Clip(a, "Punch_4", 0.8f, false, 0.16f, "att");
-		Clip(a, "Punch", 1f, false, 0.5f, "_hit");
+		Clip(a, "Punch", 1.2f, false, 0.4f, "_hit");
 		Clip(a, "FallBack", 0.3f, true);
 		Clip(a, "B_Hit", 0.3f);
 		Clip(a, "B_Hit2", 0.3f);
@@ -252,7 +252,8 @@ static class Scene
 		Clip(a, "Hit_3a", 0.6f);
 		Clip(a, "Hit_4", 0.7f);
 		Clip(a, "Hit", 1.2f);
-		Clip(a, "KO", 2f);
+		// A knock-out must reach the fight center before the winner's punch ends: 0.4 + 1 < 1.2 + 0.5.
+		Clip(a, "KO", 1f);
 		foreach (string pose in new[] { "Win_1", "Win2_1", "Lose_1" }) Clip(a, pose, 1f);
 		foreach (string pose in new[] { "Win_2", "Win2_2", "Lose_2" }) Clip(a, pose, 1f, true);
 		Clip(a, "Train", 1f, true, 0.25f, "pear", 0.75f, "pear");

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -13,7 +12,8 @@ using Xunit;
 sealed class HostRun : IDisposable
 {
 	readonly Process process;
-	readonly List<string> lines = new List<string>();
+	readonly StringBuilder log = new StringBuilder();
+	int marks;
 
 	/// <summary>A new data folder, with saved values written as "Key=value" lines.</summary>
 	public static string Data(params string[] prefs)
@@ -50,11 +50,19 @@ sealed class HostRun : IDisposable
 		foreach (string o in new[] { "--seed", seed.ToString(), "--data", data, "--announce", "127.0.0.1" }) info.ArgumentList.Add(o);
 		foreach (string o in options) info.ArgumentList.Add(o);
 		process = Process.Start(info);
-		process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+		process.OutputDataReceived += (s, e) =>
+		{
+			if (e.Data == null) return;
+			lock (log)
+			{
+				log.Append(e.Data).Append('\n');
+				if (e.Data == "> wait 0") marks++;
+			}
+		};
 		process.BeginOutputReadLine();
 	}
 
-	public string Log { get { lock (lines) return string.Join("\n", lines); } }
+	public string Log { get { lock (log) return log.ToString(); } }
 
 	public void Send(string command)
 	{
@@ -62,17 +70,47 @@ sealed class HostRun : IDisposable
 		process.StandardInput.Flush();
 	}
 
-	/// <summary>Sends "wait 1" until the log holds the text, for at most the given seconds of the clock.</summary>
-	public bool WaitFor(string text, int seconds = 30)
+	int done;
+
+	/// <summary>Runs the commands and returns once the host has carried them out.</summary>
+	public void Do(params string[] commands)
+	{
+		foreach (string c in commands) Send(c);
+		Send("wait 0");
+		done++;
+		var clock = Stopwatch.StartNew();
+		while (Marks < done)
+		{
+			if (clock.Elapsed.TotalSeconds > 60 || process.HasExited) throw new TimeoutException("the host stopped answering:\n" + Log);
+			Thread.Sleep(5);
+		}
+	}
+
+	int Marks { get { lock (log) return marks; } }
+
+	/// <summary>Runs the game on in steps until the log holds the text; false when it never does.</summary>
+	public bool RunUntil(string text, float seconds = 120f, string step = "wait 0.1")
+	{
+		for (float t = 0f; t < seconds; t += 0.1f)
+		{
+			if (Log.Contains(text)) return true;
+			Do(step);
+		}
+		return Log.Contains(text);
+	}
+
+	/// <summary>Runs both games on, at the clock's pace, until the log of the first holds the text.</summary>
+	public static bool RunUntil(string text, HostRun watched, HostRun other, int seconds = 30)
 	{
 		var clock = Stopwatch.StartNew();
 		while (clock.Elapsed.TotalSeconds < seconds)
 		{
-			if (Log.Contains(text)) return true;
-			Send("wait 0.5");
-			Thread.Sleep(300);
+			if (watched.Log.Contains(text)) return true;
+			watched.Send("wait 0.2");
+			other.Send("wait 0.2");
+			Thread.Sleep(250);
 		}
-		return Log.Contains(text);
+		return watched.Log.Contains(text);
 	}
 
 	/// <summary>The text printed after the last time the marker was printed.</summary>
@@ -84,6 +122,7 @@ sealed class HostRun : IDisposable
 
 	public void Dispose()
 	{
+		File.WriteAllText("/tmp/me/last-" + Environment.TickCount64 + ".log", Log); // DEBUG
 		try
 		{
 			if (!process.HasExited)

@@ -19,7 +19,7 @@ public class MainMenuTests
 		Assert.Contains("[GUI_Credits]", log);
 		Assert.Contains("OpenURL: http://games.example/other-games", log);
 		// Back on the main menu ends the program: the last screen is never printed.
-		Assert.EndsWith("> back\nApplication.Quit", log);
+		Assert.EndsWith("> back\nApplication.Quit\n", log);
 		Assert.DoesNotContain("Error", log);
 	}
 }
