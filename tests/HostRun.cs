@@ -122,7 +122,6 @@ sealed class HostRun : IDisposable
 
 	public void Dispose()
 	{
-		File.WriteAllText("/tmp/me/last-" + Environment.TickCount64 + ".log", Log); // DEBUG
 		try
 		{
 			if (!process.HasExited)
