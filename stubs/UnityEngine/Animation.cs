@@ -82,8 +82,6 @@ namespace UnityEngine
 			get { AnimationState s; return states.TryGetValue(name, out s) ? s : null; }
 		}
 
-		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-
 		public void Play(string name) { CrossFade(name, 0f); }
 
 		public void CrossFade(string name, float fadeLength)

@@ -29,7 +29,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Space, Return, Escape }
+	public enum KeyCode { None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
 
 	public static class Input
 	{
@@ -77,7 +77,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		public void SetColor(string property, Color c) { values[property] = c; }
 		public void SetTexture(string property, Texture t) { values[property] = t; }
-		public Color GetColor(string property) { object c; return values.TryGetValue(property, out c) ? (Color)c : Color.white; }
 	}
 
 	public static class Shader
@@ -172,8 +171,6 @@ namespace UnityEngine
 		}
 
 		public static string GetString(string key, string defaultValue = "") { return HasKey(key) ? Values[key] : defaultValue; }
-
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
 		{
