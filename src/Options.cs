@@ -43,31 +43,35 @@ public class Options : MonoBehaviour
 	void Update()
 	{
 		Game_SC game = Game_SC.instance;
+		bool changed = true;
 		if (DrakkarInput.Button(gui.GetSprite("Music")))
 		{
 			Player.Stats.MusicVol = Player.Stats.MusicVol > 0f ? 0f : 1f;
 			AudioManager.SetTypeVolume(SoundFX.TYPE.MUSIC, Player.Stats.MusicVol);
 			game._audioM.SetVolume(0, Player.Stats.MusicVol * game.Music.Volume);
 		}
-		if (DrakkarInput.Button(gui.GetSprite("Sfx")))
+		else if (DrakkarInput.Button(gui.GetSprite("Sfx")))
 		{
 			Player.Stats.SfxVol = Player.Stats.SfxVol > 0f ? 0f : 1f;
 			AudioManager.SetTypeVolume(SoundFX.TYPE.SFX, Player.Stats.SfxVol);
 		}
-		if (DrakkarInput.Button(gui.GetSprite("Quality")))
+		else if (DrakkarInput.Button(gui.GetSprite("Quality")))
 		{
 			Player.Stats.HighQuality = !Player.Stats.HighQuality;
 			game.SetQuality();
 		}
-		if (DrakkarInput.Button(gui.GetSprite("Tutorials")))
+		else if (DrakkarInput.Button(gui.GetSprite("Tutorials")))
 		{
 			Player.Stats.TutorialsOn = !Player.Stats.TutorialsOn;
 		}
+		else
+			changed = false;
+		if (changed)
+			Refresh();
 		if (DrakkarInput.Button(gui.GetSprite("Reset")))
 		{
 			Confirm_SC.Show(DrakkarText.Tables["Menu"][0]["<resetgame>"], game, "resetGame");
 		}
-		Refresh();
 		if (DrakkarInput.Button(gui.GetSprite("Back")) || DrakkarInput.GetBack())
 		{
 			Game_SC.PlayClick();

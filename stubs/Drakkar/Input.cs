@@ -45,28 +45,21 @@ namespace Drakkar
 		/// <summary>True on the frame a touch is lifted from the button (a tap).</summary>
 		public static bool Button(Sprite s) { return ended && On(s) && s.IsButton; }
 
-		public static bool Button(Sprite s, int pressedState, int normalState)
+		/// <summary>Whether the touch is on the button; the button shows the pressed state until it is lifted.</summary>
+		static bool Touched(Sprite s, int pressedState, int normalState)
 		{
 			if (!On(s) || !s.IsButton) return false;
 			s.SetState(ended ? normalState : pressedState);
-			return ended;
+			return true;
 		}
+
+		public static bool Button(Sprite s, int pressedState, int normalState) { return Touched(s, pressedState, normalState) && ended; }
 
 		/// <summary>True on the frame the button is pressed.</summary>
-		public static bool ButtonPress(Sprite s, int pressedState, int normalState)
-		{
-			if (!On(s) || !s.IsButton) return false;
-			s.SetState(ended ? normalState : pressedState);
-			return began;
-		}
+		public static bool ButtonPress(Sprite s, int pressedState, int normalState) { return Touched(s, pressedState, normalState) && began; }
 
 		/// <summary>True while the button is held.</summary>
-		public static bool ButtonDown(Sprite s, int pressedState, int normalState)
-		{
-			if (!On(s) || !s.IsButton) return false;
-			s.SetState(ended ? normalState : pressedState);
-			return !ended;
-		}
+		public static bool ButtonDown(Sprite s, int pressedState, int normalState) { return Touched(s, pressedState, normalState) && !ended; }
 
 		public static float RollingSpeed(Sprite s) { return On(s) && !ended ? speed : 0f; }
 

@@ -52,29 +52,12 @@ public static class GameCenterMultiplayerBinding
 				continue;
 			}
 			port = p;
-			new Thread(() => Listen(l)) { IsBackground = true }.Start();
+			Link.AcceptAll(l, link => link.Start(f => Receive(link, f), lost => Ended(link)));
 		}
 		Debug.Log(port == 0 ? "GameCenter: ports 25600 and 25601 are taken, no matches" : "GameCenter: listening on port " + port);
 	}
 
 	static int OtherPort { get { return port == BASE_PORT ? BASE_PORT + 1 : BASE_PORT; } }
-
-	static void Listen(TcpListener l)
-	{
-		while (true)
-		{
-			Link link;
-			try
-			{
-				link = new Link(l.AcceptTcpClient());
-			}
-			catch (Exception)
-			{
-				return;
-			}
-			link.Start(f => Receive(link, f), lost => Ended(link));
-		}
-	}
 
 	/// <summary>Accepts the pending invitation, or else invites the other game until it answers.</summary>
 	public static void showMatchmakerWithMinMaxPlayers(int minPlayers, int maxPlayers)

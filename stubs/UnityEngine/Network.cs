@@ -47,43 +47,31 @@ namespace UnityEngine
 			}
 			listener = l;
 			Interlocked.Increment(ref Engine.RealTimeUsers);
-			new Thread(() => Accept(l, connections)) { IsBackground = true }.Start();
+			Link.AcceptAll(l, link => Accepted(l, link, connections));
 			Engine.Post(() => Engine.Broadcast("OnServerInitialized"));
 			return NetworkConnectionError.NoError;
 		}
 
-		static void Accept(TcpListener l, int connections)
+		static void Accepted(TcpListener l, Link link, int connections)
 		{
-			while (true)
+			lock (links)
 			{
-				Link link;
-				try
+				if (listener != l || links.Count >= connections)
 				{
-					link = new Link(l.AcceptTcpClient());
-				}
-				catch (Exception)
-				{
+					link.Send("FULL");
+					link.Close();
 					return;
 				}
-				lock (links)
-				{
-					if (listener != l || links.Count >= connections)
-					{
-						link.Send("FULL");
-						link.Close();
-						continue;
-					}
-					links.Add(link);
-				}
-				link.Send("OK");
-				var player = new NetworkPlayer { ipAddress = link.address };
-				Engine.Post(() => { if (!link.closedHere) Engine.Broadcast("OnPlayerConnected", player); });
-				link.Start(Deliver, lost =>
-				{
-					lock (links) links.Remove(link);
-					Engine.Broadcast("OnPlayerDisconnected", player);
-				});
+				links.Add(link);
 			}
+			link.Send("OK");
+			var player = new NetworkPlayer { ipAddress = link.address };
+			Engine.Post(() => { if (!link.closedHere) Engine.Broadcast("OnPlayerConnected", player); });
+			link.Start(Deliver, lost =>
+			{
+				lock (links) links.Remove(link);
+				Engine.Broadcast("OnPlayerDisconnected", player);
+			});
 		}
 
 		/// <summary>Connects at once (loopback only): NoError once the server has taken us, else an error and OnFailedToConnect.</summary>
@@ -209,6 +197,27 @@ namespace UnityEngine
 			reader = new StreamReader(client.GetStream(), new UTF8Encoding(false));
 			writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false));
 			Interlocked.Increment(ref Engine.RealTimeUsers);
+		}
+
+		/// <summary>Hands each connection the listener accepts to accepted, on a thread of its own, until the listener stops.</summary>
+		internal static void AcceptAll(TcpListener listener, Action<Link> accepted)
+		{
+			new Thread(() =>
+			{
+				while (true)
+				{
+					Link link;
+					try
+					{
+						link = new Link(listener.AcceptTcpClient());
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					accepted(link);
+				}
+			}) { IsBackground = true }.Start();
 		}
 
 		internal void Send(params string[] fields)
