@@ -5,10 +5,16 @@ public class CareerTests
 {
 	const string NO_TUTORIALS = "TutorialsOn=0";
 
+	/// <summary>Punches until the foe's energy starts the challenge.</summary>
+	static void PunchToTheChallenge(HostRun host)
+	{
+		Assert.True(host.RunUntil("[Fight Center] BOXING", 200f, "key X\nwait 0.3"));
+	}
+
 	/// <summary>Punches until the foe's energy starts the challenge, then wins it by rolling.</summary>
 	static void FightToTheChallenge(HostRun host)
 	{
-		Assert.True(host.RunUntil("[Fight Center] BOXING", 200f, "key X\nwait 0.3"));
+		PunchToTheChallenge(host);
 		// The rolls count once the challenge's music starts.
 		Assert.True(host.RunUntil("Sound: Struggle", 5f));
 		host.Do("roll Roll_1 3", "wait 7", "release");
@@ -52,7 +58,7 @@ public class CareerTests
 	{
 		using (var host = new HostRun(HostRun.Data(NO_TUTORIALS), 1))
 		{
-			host.Do("tap Play", "tap NewGame", "tap OK", "wait 4", "key X", "wait 1", "screen");
+			host.Do(HostRun.NEW_MATCH, "key X", "wait 1", "screen");
 			// A light punch at equal power and resistance: 1 x 0.7 of 100.
 			Assert.Contains("[Monkey2] HIT", host.Log);
 			Assert.Contains("  Blue Energy (scale 0.99 x 1)", host.Log);
@@ -72,7 +78,7 @@ public class CareerTests
 	{
 		using (var host = new HostRun(HostRun.Data(NO_TUTORIALS), 3))
 		{
-			host.Do("tap Play", "tap NewGame", "tap OK", "wait 4");
+			host.Do(HostRun.NEW_MATCH);
 			FightToTheChallenge(host);
 			host.Do("wait 4");
 			string after = HostRun.After(host.Log, "[Fight Center] BOXING");
@@ -83,8 +89,8 @@ public class CareerTests
 		}
 		using (var host = new HostRun(HostRun.Data(NO_TUTORIALS), 3))
 		{
-			host.Do("tap Play", "tap NewGame", "tap OK", "wait 4");
-			Assert.True(host.RunUntil("[Fight Center] BOXING", 200f, "key X\nwait 0.3"));
+			host.Do(HostRun.NEW_MATCH);
+			PunchToTheChallenge(host);
 			// No roll: the foe, whose energy started the challenge, wins it and punches.
 			host.Do("wait 10", "screen");
 			string after = HostRun.After(host.Log, "[Fight Center] BOXING");
@@ -101,7 +107,7 @@ public class CareerTests
 	{
 		using (var host = new HostRun(HostRun.Data(NO_TUTORIALS), 1))
 		{
-			host.Do("tap Play", "tap NewGame", "tap OK", "wait 4");
+			host.Do(HostRun.NEW_MATCH);
 			Assert.True(host.RunUntil("  Punches_", 30f, "wait 0.5\nscreen"));
 			string screen = HostRun.After(host.Log, "> screen");
 			for (int k = 1; k <= 6; k++)

@@ -11,6 +11,9 @@ using Xunit;
 /// <summary>Runs the game's start command (the host) on typed commands and reads what it prints.</summary>
 sealed class HostRun : IDisposable
 {
+	/// <summary>From the main menu to the first fight of a new career.</summary>
+	public const string NEW_MATCH = "tap Play\ntap NewGame\ntap OK\nwait 4";
+
 	readonly Process process;
 	readonly StringBuilder log = new StringBuilder();
 	int marks;

@@ -4,6 +4,16 @@ public class NetworkTests
 {
 	const string TO_LAN = "tap Play\ntap 2Play\ntap Lan\ntap OK";
 
+	/// <summary>From customizing to the fight: the client's OK, then the server's once it has the client's look.</summary>
+	static void BothToTheFight(HostRun server, HostRun client)
+	{
+		client.Do("tap OK");
+		Assert.True(HostRun.RunUntil("Customization par", server, client));
+		server.Do("tap OK");
+		Assert.True(HostRun.RunUntil("[Fight Center] FIGHT", client, server));
+		Assert.True(HostRun.RunUntil("[Fight Center] FIGHT", server, client));
+	}
+
 	[Fact]
 	public void TwoGamesOnTheLanReachTheFightAndAPunchLandsOnTheOtherSide()
 	{
@@ -14,11 +24,7 @@ public class NetworkTests
 			Assert.True(HostRun.RunUntil("UDPServer: announcing", server, client));
 			client.Do(TO_LAN, "tap Join");
 			Assert.True(HostRun.RunUntil("Client Connesso!", client, server));
-			client.Do("tap OK");
-			Assert.True(HostRun.RunUntil("Customization par", server, client));
-			server.Do("tap OK");
-			Assert.True(HostRun.RunUntil("[Fight Center] FIGHT", client, server));
-			Assert.True(HostRun.RunUntil("[Fight Center] FIGHT", server, client));
+			BothToTheFight(server, client);
 
 			server.Do("key X");
 			Assert.True(HostRun.RunUntil("[Monkey1] HIT", client, server));
@@ -56,11 +62,7 @@ public class NetworkTests
 				alice.Do("tap Play", "tap 2Play", "tap GC", "tap OK");
 				Assert.True(HostRun.RunUntil("Nome del server: Alice", bob, alice));
 				Assert.Contains("Nome del client: Bob", alice.Log);
-				bob.Do("tap OK");
-				Assert.True(HostRun.RunUntil("Customization par", alice, bob));
-				alice.Do("tap OK");
-				Assert.True(HostRun.RunUntil("[Fight Center] FIGHT", bob, alice));
-				Assert.True(HostRun.RunUntil("[Fight Center] FIGHT", alice, bob));
+				BothToTheFight(alice, bob);
 				alice.Do("screen");
 				bob.Do("screen");
 				Assert.Contains("  Blue Bar: Bob\n", alice.Log);

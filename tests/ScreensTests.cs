@@ -83,7 +83,7 @@ public class ScreensTests
 	{
 		using (var host = new HostRun(HostRun.Data("TutorialsOn=0", "T_Strength=100"), 1))
 		{
-			host.Do("tap Play", "tap NewGame", "tap OK", "wait 4");
+			host.Do(HostRun.NEW_MATCH);
 			Assert.True(host.RunUntil("Sound: Struggle", 60f, "key X\nwait 0.3"));
 			host.Do("roll Roll_1 3", "wait 7", "release");
 			Assert.True(host.RunUntil("[Fight Center] RESUME", 30f));

@@ -66,7 +66,7 @@ public class TrainingTests
 	public void TrainedStrengthMakesTheNextMatchsPunchesHarder()
 	{
 		// Trained strength 3 makes the power 4: a light punch costs 4 x 0.7 of 100, where it cost 0.7.
-		string log = HostRun.Run(Career("T_Strength=3"), 1, "tap Play", "tap NewGame", "tap OK", "wait 4", "key X", "wait 1", "screen");
+		string log = HostRun.Run(Career("T_Strength=3"), 1, HostRun.NEW_MATCH, "key X", "wait 1", "screen");
 		Assert.Contains("[Monkey2] HIT", log);
 		Assert.Contains("  Blue Energy (scale 0.97 x 1)", log);
 	}
