@@ -32,6 +32,7 @@ public class Resume : MonoBehaviour
 
 		Player.Stats.TotalScore += points;
 		Player.Stats.MaxScore = Mathf.Max(Player.Stats.MaxScore, Player.Stats.TotalScore);
+		Game_SC.instance.GCSendScore();
 		if (won)
 		{
 			Player.Stats.Trainings++;

@@ -49,7 +49,7 @@ public class Stats : MonoBehaviour
 			Game_SC.PlayClick();
 			Game_SC.instance.ShowLeaderboard();
 		}
-		if (DrakkarInput.Button(gui.GetSprite("Back")))
+		if (DrakkarInput.Button(gui.GetSprite("Back")) || DrakkarInput.GetBack())
 		{
 			Game_SC.PlayClick();
 			gui.Hide();

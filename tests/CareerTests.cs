@@ -40,9 +40,15 @@ public class CareerTests
 			host.Do("screen");
 			string results = HostRun.After(host.Log, "[GUI_Resume]");
 			Assert.Contains("Result: YOU WIN!", results);
-			Assert.Matches(@"Punches: PUNCHES \d+\n  Hits: HITS \d+\n  Combo: BEST COMBO \d+\n  Score: SCORE \d+", results);
+			string score = System.Text.RegularExpressions.Regex.Match(results,
+				@"Punches: PUNCHES \d+\n  Hits: HITS \d+\n  Combo: BEST COMBO \d+\n  Score: SCORE (\d+)").Groups[1].Value;
+			Assert.NotEqual("", score);
 			host.Do("tap Later", "tap Next", "screen");
 			Assert.Contains("[text] MATCH 2 / 50", HostRun.After(host.Log, "> tap Next"));
+			// The new best score is on the leaderboard before the game starts again.
+			host.Do("back", "tap Yes", "tap Stats", "screen", "tap Leaderboard");
+			Assert.Contains("BEST SCORE " + score, HostRun.After(host.Log, "> tap Stats"));
+			Assert.Contains("1. Player " + score, HostRun.After(host.Log, "> tap Leaderboard"));
 		}
 		Assert.Contains("CheckPoint=1", File.ReadAllText(Path.Combine(data, "prefs.txt")));
 
