@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class CareerTests
@@ -40,7 +41,7 @@ public class CareerTests
 			host.Do("screen");
 			string results = HostRun.After(host.Log, "[GUI_Resume]");
 			Assert.Contains("Result: YOU WIN!", results);
-			string score = System.Text.RegularExpressions.Regex.Match(results,
+			string score = Regex.Match(results,
 				@"Punches: PUNCHES \d+\n  Hits: HITS \d+\n  Combo: BEST COMBO \d+\n  Score: SCORE (\d+)").Groups[1].Value;
 			Assert.NotEqual("", score);
 			host.Do("tap Later", "tap Next", "screen");
