@@ -1591,7 +1591,7 @@ public class Game_SM : StateMachine
 				
 				base.Set_Timer(5f, MatchEnd_ShowResume);
 			}
-	
+		else
 		
 			// CHANGE TO RESUME SCREEN
 			base.Set_Timer(2.5f, MatchEnd_ShowResume);

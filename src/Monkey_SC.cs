@@ -414,8 +414,8 @@ public class Monkey_SC : State_Controller{
 		
 		if(playerID == 1 && Player.Number == 1)
 		{
-			// Random.Range with ints excludes the upper bound, so this always yields 0.
-			currentAttackMode = Random.Range(0,1);
+			// Random.Range with ints excludes the upper bound, so this yields any of the attack_pow patterns.
+			currentAttackMode = Random.Range(0,attack_pow.Length);
 			Player.CustomPlayer[player].IsPlayerDriven = false;
 		}
 		
@@ -592,13 +592,13 @@ public class Monkey_SC : State_Controller{
 			switch(d)
 			{
 			case 0:
+				// Stopping fades the walk of the current mode out over 0.1 s and then disables it.
+				string walk = moveMode == -1 ? "Back" : "Forward";
 				moveMode = 0;
-				// Stopping fades the Forward weight out over 0.1 s and then disables it, even when
-				// the current mode was Back.
 				Tweener.LerpCall(this,delegate(float t){ 
-					_animation["Forward"].weight = 1-t; }, delegate(float t){
+					_animation[walk].weight = 1-t; }, delegate(float t){
 					
-					_animation["Forward"].enabled = false;
+					_animation[walk].enabled = false;
 				}, 0.1f);
 				
 				break;
