@@ -112,7 +112,7 @@ public class Game_SC : Drakkar.State_Controller
 	
 	public Drakkar.TextBox.CCText	PrepareText;
 
-	internal float		MaxGongTimer = 20f;
+	internal float		MaxGongTimer = ROUND_DURATION;
 	
 	public AnimationCurve SpeedRemap;
 	
@@ -234,9 +234,9 @@ public class Game_SC : Drakkar.State_Controller
 				}
 		}
 		// Second pass: every achievement unlocked locally but not complete remotely is reported at
-		// 100 percent, prefixed with the bundle string. The loop covers indices 0 to 98, so
-		// Achievements.achievements must hold at least 99 entries.
-		for (int i = 0; i < 99; i++)
+		// 100 percent, prefixed with the bundle string. The loop covers every ACHIEVEMENTS entry, so
+		// Achievements.achievements must hold at least ACHIEVEMENT_NUM entries.
+		for (int i = 0; i < (int)ACHIEVEMENTS.ACHIEVEMENT_NUM; i++)
 		{
 				if (Achievements.achievements[i])
 				 if (!SearchAchievement(achi, ((ACHIEVEMENTS)i).ToString().Trim()))
@@ -1364,14 +1364,14 @@ public class Game_SC : Drakkar.State_Controller
 		
 		// The first destiny tutorial uses fixed buttons 3 and 5; the bonus tutorial uses 1 and 3,
 		// which leaves button 5 free for the forced bonus below.
-		if( (Player.Number == 1 && !Player.Tutorials[3]) && (Player.Stats.TutorialsOn) )
+		if( (Player.Number == 1 && !Player.Tutorials[(int)TUTORIALS.DESTINY]) && (Player.Stats.TutorialsOn) )
 		{
 			Tutorial.Add(TUTORIALS.DESTINY);
 			eventButtons[3] = true;
 			DestinyButtons[3].active = true;
 			eventButtons[5] = true;
 			DestinyButtons[5].active = true;
-		}else if( (Player.Number == 1) && !Player.Tutorials[4] && (Player.Stats.TutorialsOn) && (MatchNumber >= 5) && (round == 0) )
+		}else if( (Player.Number == 1) && !Player.Tutorials[(int)TUTORIALS.BONUS] && (Player.Stats.TutorialsOn) && (MatchNumber >= 5) && (round == 0) )
 		{
 			eventButtons[1] = true;
 			DestinyButtons[1].active = true;
@@ -1427,7 +1427,7 @@ public class Game_SC : Drakkar.State_Controller
 		// certain.
 		BonusChance = (MatchNumber >= 5 ? 0.7f : 0f);
 		
-		if ((Player.Number == 1) && (!(Player.Tutorials[4])) && (MatchNumber >= 5))
+		if ((Player.Number == 1) && (!(Player.Tutorials[(int)TUTORIALS.BONUS])) && (MatchNumber >= 5))
 		{
 			BonusChance = 1f;
 		}
@@ -1441,7 +1441,7 @@ public class Game_SC : Drakkar.State_Controller
 				j++;
 				j %= 6;
 			}
-			if( (Player.Number == 1) && (!(Player.Tutorials[4])) && (Player.Stats.TutorialsOn) && (MatchNumber >= 5) )
+			if( (Player.Number == 1) && (!(Player.Tutorials[(int)TUTORIALS.BONUS])) && (Player.Stats.TutorialsOn) && (MatchNumber >= 5) )
 			{
 				j = 5;
 			}

@@ -438,9 +438,9 @@ public class Game_SM : StateMachine
 			Game_SC.PlayClick();
 			D_DrakkarGUI.Table["GUI_Play"].HideWithAnim();
 			
-			// Two-player games start the match counter at 20 and reset the score. MatchNumber is
-			// also set to 20 in the local, LAN and online branches.
-			game.MatchNumber = 20;
+			// Two-player games start the match counter at MAX_MATCHES_NUMBER and reset the score.
+			// MatchNumber is also set to it in the local, LAN and online branches.
+			game.MatchNumber = Game_SC.MAX_MATCHES_NUMBER;
 			Player.Stats.TotalScore = 0;
 			
 			base.Change_State((byte)STATES.MULTIPLAYER);
@@ -478,7 +478,7 @@ public class Game_SM : StateMachine
 			Game_SC.PlayClick();
 			D_DrakkarGUI.Hide("GUI_Menu");
 			D_DrakkarGUI.Table["GUI_PlayMulti"].HideWithAnim();
-			game.MatchNumber = 20;
+			game.MatchNumber = Game_SC.MAX_MATCHES_NUMBER;
 			Player.Stats.TotalScore = 0;
 			
 			base.Change_State((byte)STATES.CUSTOMIZE);
@@ -493,7 +493,7 @@ public class Game_SM : StateMachine
 			Game_SC.GameType = GAMETYPE.NORMAL;
 			Game_SC.PlayClick();
 			
-			game.MatchNumber = 20;
+			game.MatchNumber = Game_SC.MAX_MATCHES_NUMBER;
 			D_DrakkarGUI.Table["GUI_PlayMulti"].HideWithAnim();
 			
 			base.Change_State((byte)STATES.LAN_WARNING);
@@ -509,7 +509,7 @@ public class Game_SM : StateMachine
 			Player.IsServer = true;
 			Game_SC.PlayClick();
 			
-			game.MatchNumber = 20;
+			game.MatchNumber = Game_SC.MAX_MATCHES_NUMBER;
 			D_DrakkarGUI.Table["GUI_PlayMulti"].HideWithAnim();
 			
 			base.Change_State((byte)STATES.GC_WARNING);
@@ -941,7 +941,7 @@ public class Game_SM : StateMachine
 		game._transform.localPosition = Vector3.zero;
 		D_DrakkarGUI.MainGUI.cam.enabled = false;
 		
-		game.s_Time.SetText(20f.ToString());
+		game.s_Time.SetText(Game_SC.ROUND_DURATION.ToString());
 		
 		
 		game._transform.localPosition = Vector3.zero;
@@ -1163,7 +1163,7 @@ public class Game_SM : StateMachine
 			break;
 		}
 	
-		// The match label is hidden in two-player games, where the counter starts at 20.
+		// The match label is hidden in two-player games, where the counter starts at MAX_MATCHES_NUMBER.
 		D_DrakkarGUI.Table["GUI_VS"].SpriteTable["Match"].SetEnable(Player.Number!=2);
 		
 		D_DrakkarGUI.Table["GUI_VS"].Refresh();
@@ -1287,8 +1287,8 @@ public class Game_SM : StateMachine
 		
 		// The glow bar fills over the 6-second challenge. At 3 seconds it is half full, and from 6
 		// seconds on it stays full.
-		game.s_GloveBarGlow.SetScaleX(Mathf.Clamp01(game.StruggleTime / 6f));
-		game.s_GloveBarGlow.SetUVScale(Mathf.Clamp01(game.StruggleTime / 6f),1);
+		game.s_GloveBarGlow.SetScaleX(Mathf.Clamp01(game.StruggleTime / Game_SC.STRUGGLE_TIME));
+		game.s_GloveBarGlow.SetUVScale(Mathf.Clamp01(game.StruggleTime / Game_SC.STRUGGLE_TIME),1);
 		
 		// The struggle sound on channel 2 gets higher with power. A power of 1 gives a pitch of
 		// 1.0, and a power of 4 gives 1.6.
@@ -1309,7 +1309,7 @@ public class Game_SM : StateMachine
 	{
 		// When time runs out, the sign of BoxingDelta picks the winner. A delta of exactly 0 goes
 		// to player 0.
-		if(game.StruggleTime >= 6f)
+		if(game.StruggleTime >= Game_SC.STRUGGLE_TIME)
 		{
 			game.s_GloveBar.SetEnable(false);
 			game.s_Glove.SetEnable(false);
@@ -1319,7 +1319,7 @@ public class Game_SM : StateMachine
 			// punching.
 			if(game.Players[game.destinyWinner].fatalBlow)
 			{
-					game.Players[game.destinyWinner].Energy+=20;
+					game.Players[game.destinyWinner].Energy+=Game_SC.CHALLENGE_ENERGY_RECOVER;
 			}
 			
 			ArtificialIntelligence.enabled = true;
@@ -1353,7 +1353,7 @@ public class Game_SM : StateMachine
 					game.destinyWinner = 0;
 					if(game.Players[game.destinyWinner].fatalBlow)
 			{
-					game.Players[game.destinyWinner].Energy+=20;
+					game.Players[game.destinyWinner].Energy+=Game_SC.CHALLENGE_ENERGY_RECOVER;
 			}
 					Change_State((byte)STATES.PUNCHING);
 				}else if(game.BoxingDelta<=-16.666668f)
@@ -1371,7 +1371,7 @@ public class Game_SM : StateMachine
 					
 					if(game.Players[game.destinyWinner].fatalBlow)
 			{
-					game.Players[game.destinyWinner].Energy+=20;
+					game.Players[game.destinyWinner].Energy+=Game_SC.CHALLENGE_ENERGY_RECOVER;
 			}
 					Change_State((byte)STATES.PUNCHING);
 				}
@@ -1492,7 +1492,7 @@ public class Game_SM : StateMachine
 				
 				Confirm_SC.ShowAlert(DrakkarText.Tables["Menu"][0]["<strengthincreased>"],game,"closeconf");
 				
-				Player.Stats.T_Strength += 0.1f*0.34f*speed_reward;
+				Player.Stats.T_Strength += Game_SC.TRAIN_STRENGTH_SCALE*speed_reward;
 				
 				// DECREASE TRAINING COUNTER
 				Player.Stats.Trainings--;
@@ -1511,7 +1511,7 @@ public class Game_SM : StateMachine
 					
 				Confirm_SC.ShowAlert(DrakkarText.Tables["Menu"][0]["<enduranceincreased>"],game,"closeconf");
 			
-				Player.Stats.T_Endurance += 0.1f*0.68f*speed_reward;
+				Player.Stats.T_Endurance += Game_SC.TRAIN_ENDURANCE_SCALE*speed_reward;
 			
 				// DECREASE TRAINING COUNTER
 				Player.Stats.Trainings--;
@@ -1527,7 +1527,7 @@ public class Game_SM : StateMachine
 				
 				Confirm_SC.ShowAlert(DrakkarText.Tables["Menu"][0]["<speedincreased>"],game,"closeconf");
 				
-				Player.Stats.T_Speed += 0.028333334f*speed_reward;
+				Player.Stats.T_Speed += Game_SC.TRAIN_SPEED_SCALE*speed_reward;
 			
 				// DECREASE TRAINING COUNTER
 				Player.Stats.Trainings--;
@@ -1655,7 +1655,7 @@ public class Game_SM : StateMachine
 		
 		// During bullet time, channel 1 plays at half pitch.
 		if(Game_SC.BulletTime>0)
-			game._audioM.SetPitch(1,0.5f);
+			game._audioM.SetPitch(1,Game_SC.BULLETTIME_SOUND_SLOW);
 		else
 			game._audioM.SetPitch(1,1f);
 		

@@ -418,7 +418,7 @@ void Attack_StateEnter(){
 	
 	
 	attacco = sc.attack_names[sc.lastAttackAnim];
-	sc._animation.CrossFade(attacco,0.06f);
+	sc._animation.CrossFade(attacco,Monkey_SC.FIGHT_ANIM_BLEND);
 	sc._animation[attacco].time = 0;
 	sc._animation[attacco].speed = Game_SC.instance.SpeedRemap.Evaluate(sc.AttackSpeed * (sc.SpeedBonusTime>0?1.3f:1));
 	if(sc.lastAttackAnim <= 1)
@@ -442,7 +442,7 @@ void Attack_StateEnter(){
 	if(!sc.Customization.CustomSetting.IsPlayerDriven)
 	if(Game_SC.instance.PlayersDistance <= 0.99f)
 	if(!sc.foe.IsAttacking){
-		if(Player.Tutorials[2])
+		if(Player.Tutorials[(int)TUTORIALS.BLOCK])
 			Tutorial.Add(TUTORIALS.GUARDBREAK);
 		else
 			Tutorial.Add(TUTORIALS.BLOCK);
@@ -483,7 +483,7 @@ void Attack_StateTimer(){
 void Block_StateEnter(){
 	sc.ClearTrails();
 	sc.Move(0);
-	sc._animation.CrossFade("FallBack",0.06f);
+	sc._animation.CrossFade("FallBack",Monkey_SC.FIGHT_ANIM_BLEND);
 	if(!sc.IsBlocking){
 		sc.BlockTime = Time.time;
 		sc.IsBlocking = true;
@@ -522,7 +522,7 @@ void BlockHit_StateEnter(){
 	sc.IsBlocking = true;
 	// Blocked hits freeze the game for 70% of the freeze time of the attacker's last attack;
 	// hitFreezes must hold an entry for every attack index, including 4 for the finishing punch.
-	Game_SC.Freeze = sc.hitFreezes[sc.foe.lastAttackAnim] * 0.7f;
+	Game_SC.Freeze = sc.hitFreezes[sc.foe.lastAttackAnim] * Monkey_SC.FREEZETIME_MULT;
 	
 	if(sc.foe.lastAttackAnim<=1)
 		sc._animation.Play("B_Hit");
@@ -532,8 +532,8 @@ void BlockHit_StateEnter(){
 	// last about the same time.
 	Set_Timer(sc._animation["B_Hit"].length / sc._animation["B_Hit"].speed, BlockHit_StateTimer);
 	
-	// A guard break needs the input and, when tutorials are on, tutorial 11 already seen.
-	if(sc.CTRL_GuardBreak() && (!Player.Stats.TutorialsOn || Player.Tutorials[11])){
+	// A guard break needs the input and, when tutorials are on, the guard break tutorial already seen.
+	if(sc.CTRL_GuardBreak() && (!Player.Stats.TutorialsOn || Player.Tutorials[(int)TUTORIALS.GUARDBREAK])){
 		D_MainSpawner.spawn("P_Impact2",sc.AuraSpot);
 		if(sc.playerID == 0){
 			sc.Guardbreaks++;
@@ -674,9 +674,9 @@ void Punch_StateTimer(){
 	
 	
 
-	// The finishing punch starts a new fight up to round 5; after that the match ends and the
-	// buttons are not re-enabled.
-	if(Game_SC.instance.round  < 5){
+	// The finishing punch starts a new fight up to round ROUND_NUMBER; after that the match ends
+	// and the buttons are not re-enabled.
+	if(Game_SC.instance.round  < Game_SC.ROUND_NUMBER){
 		Game_SC.instance.Get_Msg("fight",sc);
 		Game_SC.instance.round++;
 	}else{
@@ -774,7 +774,7 @@ void Hit_StateEnter(){
 			Set_Timer_ChangeState(sc._animation[sc.hitanim].length - 0.06f,(byte)STATES.IDLE);
 		}
 	}
-	Game_SC.Freeze = sc.hitFreezes[sc.foe.lastAttackAnim] * 0.7f;
+	Game_SC.Freeze = sc.hitFreezes[sc.foe.lastAttackAnim] * Monkey_SC.FREEZETIME_MULT;
 	if( D_MainSpawner.spawn( GetHitParticle(sc.foe.lastAttackAnim), sc.HitSpot) != null){
 		// The spawned particle is attached to HitSpot so it follows the fighter; this relies on
 		// the spawner's tr being the object just spawned.
@@ -853,7 +853,7 @@ void KO_StateEnter(){
 		()=>{Game_SC.instance.Get_Msg("ko",sc);}
 		);
 	
-	Game_SC.Freeze = sc.hitFreezes[sc.foe.lastAttackAnim]*0.7f;
+	Game_SC.Freeze = sc.hitFreezes[sc.foe.lastAttackAnim]*Monkey_SC.FREEZETIME_MULT;
 	if( D_MainSpawner.spawn( GetHitParticle(sc.foe.lastAttackAnim), sc.HitSpot) != null){
 		D_MainSpawner.instance.tr.parent = sc.HitSpot;
 		D_MainSpawner.instance.tr.localPosition = Vector3.zero;
@@ -967,7 +967,7 @@ void TSpeed_Train_StateUpdate(){
 void External_Update(){
 	// Audio channel 0 plays at half pitch during bullet time; this runs even while paused.
 	if(Game_SC.BulletTime > 0)
-		sc._audioM.SetPitch(0,0.5f);
+		sc._audioM.SetPitch(0,Game_SC.BULLETTIME_SOUND_SLOW);
 	else sc._audioM.SetPitch(0,1f);
 	if(DrakkarTime.Pause || Tutorial.visible)return;
 	if(sc.ShieldBonusTime>0)

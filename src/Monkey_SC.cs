@@ -299,7 +299,7 @@ public class Monkey_SC : State_Controller{
 			return false;
 		}
 		
-		if(Player.Number == 1 && Player.Stats.TutorialsOn && !Player.Tutorials[1])
+		if(Player.Number == 1 && Player.Stats.TutorialsOn && !Player.Tutorials[(int)TUTORIALS.PUNCH])
 		{
 			return false;
 		}
@@ -433,8 +433,8 @@ public class Monkey_SC : State_Controller{
 		// CPUpunchTime 0.15 and CPUchance 0.9.
 		float chanceScale = Mathf.Clamp(Game_SC.instance.MatchNumber,0,20)/20f;
 		
-		CPUpunchTime =  Mathf.Lerp(0.2f,0.1f,chanceScale);
-		CPUchance    =  Mathf.Lerp(0.8f,1f, chanceScale);
+		CPUpunchTime =  Mathf.Lerp(Game_SC.BOXING_MIN_PUNCH_TIME,Game_SC.BOXING_MAX_PUNCH_TIME,chanceScale);
+		CPUchance    =  Mathf.Lerp(Game_SC.BOXING_MIN_CHANCE,Game_SC.BOXING_MAX_CHANCE, chanceScale);
 		
 		// Customize must run only once both Players entries exist, because foe is taken from the
 		// other one.
@@ -753,7 +753,7 @@ public class Monkey_SC : State_Controller{
 		if(Game_SC.BulletTime > 0 )
 		{
 			_audioM.AddRandomSound(Sounds.HitH,0);
-			_audioM.SetPitch(0,0.5f);
+			_audioM.SetPitch(0,Game_SC.BULLETTIME_SOUND_SLOW);
 			return ;
 		}
 		
@@ -837,7 +837,7 @@ public class Monkey_SC : State_Controller{
 				AttackSpeed      = 1f;
 				break;
 			default:
-				float famousBonus = Game_SC.instance.IsFamousFoe() ? 1.1f : 1f; 
+				float famousBonus = Game_SC.instance.IsFamousFoe() ? Game_SC.BOSS_MULTIPLIER : 1f; 
 				if(Game_SC.instance.MatchNumber <= 49)
 				{
 					AI.Activity 	 = Mathf.Lerp(0.55f,	0.9f, difficulty		);
