@@ -274,14 +274,14 @@ public class Game_SC : Drakkar.State_Controller
 	
 	public void GCSendScore()
 	{
-		Social.Active.ReportScore((long)Player.Stats.MaxScore, GCLeaderboardID, ProcessReportScore);
+		Social.Active.ReportScore(Player.Stats.MaxScore, GCLeaderboardID, ProcessReportScore);
 	}
 	
 	private void ProcessReportScore(bool success)
 	{
 		if (success)
 		{
-			Drakkar.DDebug.Log("TEST_____Punteggio inviato " + Mathf.FloorToInt((float)Player.Stats.MaxScore).ToString());
+			Drakkar.DDebug.Log("TEST_____Punteggio inviato " + Mathf.FloorToInt(Player.Stats.MaxScore).ToString());
 			GCEnable = true;
 		}else
 		{
@@ -1605,10 +1605,10 @@ public class Game_SC : Drakkar.State_Controller
 
 
 			// Energy runs 0-100 and the bar scale 0-1. Example: 65 energy gives scale 0.65.
-			float out_ = Mathf.Clamp01((float)( currEnergy1 ) * 0.01f);
+			float out_ = Mathf.Clamp01(currEnergy1 * 0.01f);
 			s_EnergyBar[0].SetScaleX(out_);
 			
-			out_ = Mathf.Clamp01((float)( currEnergy2 ) * 0.01f);
+			out_ = Mathf.Clamp01(currEnergy2 * 0.01f);
 			s_EnergyBar[1].SetScaleX(out_);
 	
 			c = Color.Lerp(Color.white, Color.red, p1hit);

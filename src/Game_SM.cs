@@ -1488,7 +1488,7 @@ public class Game_SM : StateMachine
 				
 				// Forty successful punches give a reward of 1, which adds 0.1 × 0.34 = 0.034 to
 				// strength. Twenty punches add 0.017.
-				speed_reward = ( (float) game.Players[0].SuccPunches / 40f);
+				speed_reward = game.Players[0].SuccPunches / 40f;
 				
 				Confirm_SC.ShowAlert(DrakkarText.Tables["Menu"][0]["<strengthincreased>"],game,"closeconf");
 				
@@ -1507,7 +1507,7 @@ public class Game_SM : StateMachine
 				// Every 25 guard breaks and every 100 parries each add 1 to the reward. For
 				// example, 25 guard breaks plus 100 parries give 2, which adds 0.1 × 0.68 × 2 =
 				// 0.136 to endurance.
-				speed_reward = ( (float) game.Players[0].Guardbreaks / 25f)+((float)game.Players[0].Parried/100f);
+				speed_reward = game.Players[0].Guardbreaks / 25f + game.Players[0].Parried / 100f;
 					
 				Confirm_SC.ShowAlert(DrakkarText.Tables["Menu"][0]["<enduranceincreased>"],game,"closeconf");
 			
@@ -1523,7 +1523,7 @@ public class Game_SM : StateMachine
 				break;
 			case GAMETYPE.TRAIN_SPEED:
 				// REWARD
-				speed_reward = ( (float) game.Players[0].SuccPunches / 100f);
+				speed_reward = game.Players[0].SuccPunches / 100f;
 				
 				Confirm_SC.ShowAlert(DrakkarText.Tables["Menu"][0]["<speedincreased>"],game,"closeconf");
 				

@@ -878,11 +878,11 @@ void Win_StateEnter(){
 		// The follow-up pose is started on Players[0] or Players[1] by index, so the winner must
 		// sit at the slot matching its playerID; the delay is the first clip's length minus 0.1s,
 		// divided by its speed.
-		Drakkar.Tweener.DelayCall((UnityEngine.MonoBehaviour)sc,(float t)=>{Game_SC.instance.Players[0]._animation.CrossFade("Win_2",0.1f);},
+		Drakkar.Tweener.DelayCall(sc,(float t)=>{Game_SC.instance.Players[0]._animation.CrossFade("Win_2",0.1f);},
 		(sc._animation["Win_1"].length-0.1f) / sc._animation["Win_1"].speed);
 	}else{
 		sc._animation.CrossFade("Win2_1",0.1f); // PLAYER 2
-		Drakkar.Tweener.DelayCall((UnityEngine.MonoBehaviour)sc,(float t)=>{Game_SC.instance.Players[1]._animation.CrossFade("Win2_2",0.1f);},
+		Drakkar.Tweener.DelayCall(sc,(float t)=>{Game_SC.instance.Players[1]._animation.CrossFade("Win2_2",0.1f);},
 		(sc._animation["Win2_1"].length-0.1f) / sc._animation["Win2_1"].speed );
 	}
 	
@@ -897,10 +897,10 @@ void Lose_StateEnter(){
 	sc._animation.Stop();
 	sc._animation.CrossFade("Lose_1",0.1f);
 	if(sc.playerID == 0){
-		Drakkar.Tweener.DelayCall((UnityEngine.MonoBehaviour)sc,(float t)=>{Game_SC.instance.Players[0]._animation.CrossFade("Lose_2",0.1f);},
+		Drakkar.Tweener.DelayCall(sc,(float t)=>{Game_SC.instance.Players[0]._animation.CrossFade("Lose_2",0.1f);},
 		(sc._animation["Lose_1"].length-0.1f) / sc._animation["Lose_1"].speed);
 	}else{
-		Drakkar.Tweener.DelayCall((UnityEngine.MonoBehaviour)sc,(float t)=>{Game_SC.instance.Players[1]._animation.CrossFade("Lose_2",0.1f);},
+		Drakkar.Tweener.DelayCall(sc,(float t)=>{Game_SC.instance.Players[1]._animation.CrossFade("Lose_2",0.1f);},
 		(sc._animation["Lose_1"].length-0.1f) / sc._animation["Lose_1"].speed);
 	}
 

@@ -673,7 +673,7 @@ public class Monkey_SC : State_Controller{
 		// The health bonus adds CHALLENGE_ENERGY_LIMIT (10) energy, capped at 100.
 		Energy = Mathf.Clamp(Energy + CHALLENGE_ENERGY_LIMIT,0,100f);
 		
-		if( (bool)D_MainSpawner.spawn("P_Health") )
+		if( D_MainSpawner.spawn("P_Health") )
 		{
 			D_MainSpawner.instance.tr.parent = transform;
 			D_MainSpawner.instance.tr.localPosition = Vector3.zero;
@@ -693,7 +693,7 @@ public class Monkey_SC : State_Controller{
 		Customization.CustomSetting.s_Bonus.SetEnableButton(false);
 		ShieldBonusTime = BONUS_DURATION;
 		
-		if( (bool)D_MainSpawner.spawn("P_Shield") )
+		if( D_MainSpawner.spawn("P_Shield") )
 		{
 			D_MainSpawner.instance.tr.parent = transform;
 			D_MainSpawner.instance.tr.localPosition = Vector3.zero;
@@ -713,7 +713,7 @@ public class Monkey_SC : State_Controller{
 		Customization.CustomSetting.s_Bonus.SetEnableButton(false);
 		StrenghtBonusTime = BONUS_DURATION;
 		
-		if( (bool)D_MainSpawner.spawn("P_Strenght") )
+		if( D_MainSpawner.spawn("P_Strenght") )
 		{
 			D_MainSpawner.instance.tr.parent = transform;
 			D_MainSpawner.instance.tr.localPosition = Vector3.zero;
@@ -732,7 +732,7 @@ public class Monkey_SC : State_Controller{
 	{
 		Customization.CustomSetting.s_Bonus.SetEnableButton(false);
 		SpeedBonusTime = BONUS_DURATION;
-		if( (bool)D_MainSpawner.spawn("P_Speed") )
+		if( D_MainSpawner.spawn("P_Speed") )
 		{
 			D_MainSpawner.instance.tr.parent = transform;
 			D_MainSpawner.instance.tr.localPosition = Vector3.zero;
