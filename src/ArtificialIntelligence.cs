@@ -51,7 +51,7 @@ public class ArtificialIntelligence
 
 	public bool CanAttack()
 	{
-		if (!enabled || !attack || Game_SC.instance.PlayersDistance > 0.99f)
+		if (!enabled || !attack || Game_SC.instance.PlayersDistance > Game_SC.PUNCH_REACH)
 			return false;
 		attack = false;
 		return true;

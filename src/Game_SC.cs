@@ -108,7 +108,7 @@ public class Game_SC : Drakkar.State_Controller
 	
 	//boxing
 	public const float ROUND_DURATION = 20f;
-	public const float D = 0.99f;
+	public const float PUNCH_REACH = 0.99f;
 	
 	public Drakkar.TextBox.CCText	PrepareText;
 

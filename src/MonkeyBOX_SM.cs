@@ -278,7 +278,7 @@ void MSG_Pear(){
 void MSG_AttackDelivered(){
 	// Heavier attacks (index 2 and above) reach farther: 1.287 units against 0.99 for the light
 	// ones, so a hit is only sent when the fighters are close enough.
-	if(Game_SC.instance.PlayersDistance <= ( sc.lastAttackAnim>=2 ? 1.287f : 0.99f ))
+	if(Game_SC.instance.PlayersDistance <= ( sc.lastAttackAnim>=2 ? 1.287f : Game_SC.PUNCH_REACH ))
 		sc.foe.Get_Msg("hit",sc);
 		
 }
@@ -379,7 +379,7 @@ void Idle_StateUpdate(){
 	if(DrakkarTime.Pause || Tutorial.visible)return;
 	// The fighter steps forward only while farther than 0.99 units from the foe, the same reach as
 	// a light attack.
-	sc.Move( Mathf.Abs(sc.foe._transform.localPosition.x-sc._transform.localPosition.x) > 0.99f ? 1 : 0);
+	sc.Move( Mathf.Abs(sc.foe._transform.localPosition.x-sc._transform.localPosition.x) > Game_SC.PUNCH_REACH ? 1 : 0);
 	// On a multiplayer guest the second fighter is driven by network messages, not by local input.
 	if(Player.Multiplayer && sc.playerID == 1)return;
 	if(sc.CTRL_Attack()){ Change_State((int)STATES.ATTACK); }
@@ -440,7 +440,7 @@ void Attack_StateEnter(){
 	sc._audioM.AddRandomSound(sc.Sounds.Punches);
 	
 	if(!sc.Customization.CustomSetting.IsPlayerDriven)
-	if(Game_SC.instance.PlayersDistance <= 0.99f)
+	if(Game_SC.instance.PlayersDistance <= Game_SC.PUNCH_REACH)
 	if(!sc.foe.IsAttacking){
 		if(Player.Tutorials[(int)TUTORIALS.BLOCK])
 			Tutorial.Add(TUTORIALS.GUARDBREAK);
