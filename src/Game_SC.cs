@@ -423,10 +423,10 @@ public class Game_SC : Drakkar.State_Controller
 		
 		// The remote player's z position arrives negated because each side sees itself as player 0
 		// and the rings are mirrored.
-		Vector3 ppp = Players[1]._transform.localPosition;
+		Vector3 position = Players[1]._transform.localPosition;
 		
-		ppp.z = -p[0];
-		Players[1]._transform.localPosition = ppp;
+		position.z = -p[0];
+		Players[1]._transform.localPosition = position;
 		Players[1].Energy = p[1];
 		
 	}
@@ -572,13 +572,10 @@ public class Game_SC : Drakkar.State_Controller
 	[RPC]
 	void MPPunching(string par)
 	{
-		
-		int w = Drakkar.D_TextFiles.Int(par);
-
 		Players[0].acceptInput = true;
 		Players[1].acceptInput = true;
 		
-		destinyWinner = w;
+		destinyWinner = Drakkar.D_TextFiles.Int(par);
 		
 		Get_Msg("Punching", this);
 		
@@ -1583,7 +1580,7 @@ public class Game_SC : Drakkar.State_Controller
 	
 	internal void UpdatePlayersGUI()
 	{
-		float roll = 0f;
+		float velocity = 0f;
 		if (GameType == GAMETYPE.NORMAL)
 		{
 			s_EnergyBar[0].DrivenBy.Tracker.Enable = true;
@@ -1591,25 +1588,23 @@ public class Game_SC : Drakkar.State_Controller
 			
 			// Both SmoothDamp calls share one velocity variable. It starts at zero and is reset to
 			// zero between the hit fades.
-			currEnergy1 = Mathf.SmoothDamp(currEnergy1, Players[0].Energy, ref roll, 0.05f);
-			currEnergy2 = Mathf.SmoothDamp(currEnergy2, Players[1].Energy, ref roll, 0.05f);
+			currEnergy1 = Mathf.SmoothDamp(currEnergy1, Players[0].Energy, ref velocity, 0.05f);
+			currEnergy2 = Mathf.SmoothDamp(currEnergy2, Players[1].Energy, ref velocity, 0.05f);
 	
 			//HIT HANDLING
-			p1hit = Mathf.SmoothDamp(p1hit, 0f, ref roll, 0.05f);
-			roll = 0f;
-			p2hit = Mathf.SmoothDamp(p2hit, 0f, ref roll, 0.05f);
-			roll = 0f;
+			p1hit = Mathf.SmoothDamp(p1hit, 0f, ref velocity, 0.05f);
+			velocity = 0f;
+			p2hit = Mathf.SmoothDamp(p2hit, 0f, ref velocity, 0.05f);
+			velocity = 0f;
 			//HIT
 	
 			Color c;
 
 
 			// Energy runs 0-100 and the bar scale 0-1. Example: 65 energy gives scale 0.65.
-			float out_ = Mathf.Clamp01(currEnergy1 * 0.01f);
-			s_EnergyBar[0].SetScaleX(out_);
+			s_EnergyBar[0].SetScaleX(Mathf.Clamp01(currEnergy1 * 0.01f));
 			
-			out_ = Mathf.Clamp01(currEnergy2 * 0.01f);
-			s_EnergyBar[1].SetScaleX(out_);
+			s_EnergyBar[1].SetScaleX(Mathf.Clamp01(currEnergy2 * 0.01f));
 	
 			c = Color.Lerp(Color.white, Color.red, p1hit);
 			s_EnergyBarStart[0].SetColor(c);
