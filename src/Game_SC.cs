@@ -234,8 +234,8 @@ public class Game_SC : Drakkar.State_Controller
 				}
 		}
 		// Second pass: every achievement unlocked locally but not complete remotely is reported at
-		// 100 percent, prefixed with the bundle string. The loop covers every ACHIEVEMENTS entry, so
-		// Achievements.achievements must hold at least ACHIEVEMENT_NUM entries.
+		// 100 percent, prefixed with the bundle string. The loop covers every ACHIEVEMENTS entry,
+		// so Achievements.achievements must hold at least ACHIEVEMENT_NUM entries.
 		for (int i = 0; i < (int)ACHIEVEMENTS.ACHIEVEMENT_NUM; i++)
 		{
 				if (Achievements.achievements[i])
@@ -1651,7 +1651,7 @@ public class Game_SC : Drakkar.State_Controller
 				Players[p].comboScale -= DrakkarTime.DeltaTime();
 			}
 			// The combo resets after more than 1 s without a landed hit.
-			if( MatchTime - Players[p].foe.lastHitTime > 1f )
+			if( MatchTime - Players[p].foe.lastHitTime > Monkey_SC.COMBO_TIME )
 			{
 				Players[p].Customization.CustomSetting.s_Combo.SetEnable(false);
 				Players[p].comboCounter = 0;

@@ -1163,7 +1163,8 @@ public class Game_SM : StateMachine
 			break;
 		}
 	
-		// The match label is hidden in two-player games, where the counter starts at MAX_MATCHES_NUMBER.
+		// The match label is hidden in two-player games, where the counter starts at
+		// MAX_MATCHES_NUMBER.
 		D_DrakkarGUI.Table["GUI_VS"].SpriteTable["Match"].SetEnable(Player.Number!=2);
 		
 		D_DrakkarGUI.Table["GUI_VS"].Refresh();

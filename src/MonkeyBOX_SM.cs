@@ -532,7 +532,8 @@ void BlockHit_StateEnter(){
 	// last about the same time.
 	Set_Timer(sc._animation["B_Hit"].length / sc._animation["B_Hit"].speed, BlockHit_StateTimer);
 	
-	// A guard break needs the input and, when tutorials are on, the guard break tutorial already seen.
+	// A guard break needs the input and, when tutorials are on, the guard break tutorial already
+	// seen.
 	if(sc.CTRL_GuardBreak() && (!Player.Stats.TutorialsOn || Player.Tutorials[(int)TUTORIALS.GUARDBREAK])){
 		D_MainSpawner.spawn("P_Impact2",sc.AuraSpot);
 		if(sc.playerID == 0){
